@@ -212,10 +212,6 @@ namespace VelnoVo
                     return;
                 }
                 
-                // The license context is set before each export, so every package created after it
-                // uses this setting.
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
-                
                 SaveFileDialog saveDialog = new SaveFileDialog
                 {
                     Filter = "Excel Dosyası (*.xlsx)|*.xlsx",
@@ -319,8 +315,6 @@ namespace VelnoVo
                 }
                 
                 var selectedColumns = dialog.SelectedColumns;
-                
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 
                 SaveFileDialog saveDialog = new SaveFileDialog
                 {

@@ -8,6 +8,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
 using System.Management;
+using VelnoVo.Services;
 
 namespace VelnoVo
 {
@@ -45,11 +46,15 @@ namespace VelnoVo
         // Sunucu ve istemci saati arasında izin verilen maksimum fark
         private const int MAX_TIME_DRIFT_SECONDS = 300; // 5 dakika
 
+        // Lisans sunucusunun adresi: LICENSE_SERVER_URL ortam değişkeni, yoksa varsayılan sunucu
+        private static readonly string LicenseServerUrl =
+            (Environment.GetEnvironmentVariable("LICENSE_SERVER_URL") ?? "https://license-server.example").TrimEnd('/');
+
         // Online Lisans Ayarları
-        private static readonly string OnlineLicenseUrl = "https://license-server.example/lisans.php";
+        private static readonly string OnlineLicenseUrl = $"{LicenseServerUrl}/lisans.php";
 
         // Yeni kurulum kaydı URL'si
-        private static readonly string NewSetupUrl = "https://license-server.example/newsetup.php";
+        private static readonly string NewSetupUrl = $"{LicenseServerUrl}/newsetup.php";
 
         private const string EXPECTED_CERT_THUMBPRINT = "PLACEHOLDER_PUT_YOUR_CERT_THUMBPRINT_HERE";
 

@@ -192,7 +192,7 @@ namespace VelnoVo
         // Lisans Çek Butonu
         private async void BtnCheckLicense_Click(object sender, RoutedEventArgs e)
         {
-            bool success = await LicenseManager.CheckLicenseFromServerAsync();
+            bool success = await LicenseManager.ValidateLicenseAsync();
 
             if (success)
             {

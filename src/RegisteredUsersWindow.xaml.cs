@@ -295,7 +295,8 @@ namespace VelnoVo
                 try
                 {
                     var userHistory = new UserHistoryWindow(selected.KullaniciAdi);
-                    userHistory.Owner = this;
+                    // Yazdırma ana pencere üzerinden yapılır, bu yüzden sahibi ana penceredir
+                    userHistory.Owner = Owner;
                     userHistory.ShowDialog();
                 }
                 catch (Exception ex)
@@ -414,5 +415,15 @@ namespace VelnoVo
             // breaks in a user name stay inside one cell; an empty or null name becomes "".
             return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
+    }
+
+    // Tablo satırı: KullaniciTakipModel'in tarihleri burada biçimlenmiş metin olarak durur
+    public class UserDisplayModel
+    {
+        public int Id { get; set; }
+        public string KullaniciAdi { get; set; } = string.Empty;
+        public string IlkGorulusFormatted { get; set; } = string.Empty;
+        public string SonGorulusFormatted { get; set; } = string.Empty;
+        public int ToplamPeySayisi { get; set; }
     }
 }

@@ -1,0 +1,22 @@
+using System;
+using System.Windows.Input;
+
+namespace VelnoVo
+{
+    // Bir Action'ı ICommand olarak bağlamak için (ör. Escape tuşu)
+    public class RelayCommand : ICommand
+    {
+        private readonly Action<object?> _execute;
+
+        public RelayCommand(Action<object?> execute)
+        {
+            _execute = execute;
+        }
+
+        public event EventHandler? CanExecuteChanged { add { } remove { } }
+
+        public bool CanExecute(object? parameter) => true;
+
+        public void Execute(object? parameter) => _execute(parameter);
+    }
+}
