@@ -77,7 +77,8 @@ namespace VelnoVo
         private bool ValidateFilters()
         {
             // En az bir filtre dolu olmalı
-            bool isYayinNoFilled = !string.IsNullOrWhiteSpace(txtYayinNo.Text);
+            // Only a number counts, since LoadPeyler applies no broadcast filter for other text.
+            bool isYayinNoFilled = int.TryParse(txtYayinNo.Text, out _);
             // The date range counts as filled only when both pickers have a value.
             bool isDateRangeFilled = dpBaslangic.SelectedDate.HasValue && dpBitis.SelectedDate.HasValue;
             
@@ -163,9 +164,9 @@ namespace VelnoVo
                 // Bitiş tarihi filtresi
                 if (dpBitis.SelectedDate.HasValue)
                 {
-                    // Bitiş tarihini gün sonu olarak ayarla
-                    DateTime bitis = dpBitis.SelectedDate.Value.Date.AddDays(1).AddSeconds(-1);
-                    query = query.Where(p => p.Tarih <= bitis);
+                    // Bitiş tarihinin ertesi gününün başından öncesi
+                    DateTime bitis = dpBitis.SelectedDate.Value.Date.AddDays(1);
+                    query = query.Where(p => p.Tarih < bitis);
                 }
                 
                 // Sorguyu çalıştır
@@ -400,7 +401,7 @@ namespace VelnoVo
                                                 // colon, so later colons stay in the message. For
                                                 // example, "ali: 100: tamam" becomes "ali" and "100:
                                                 // tamam". Text without a colon falls through and is
-                                                // written whole.
+                                                // written whole, and its message column stays empty.
                                                 string[] parts = pey.PeyText.Split(new[] { ':' }, 2);
                                                 if (parts.Length == 2)
                                                 {
@@ -468,6 +469,8 @@ namespace VelnoVo
                                     string cellValue = string.Join(col.Separator, cellValues);
                                     worksheet.Cells[row, columnIndex].Value = cellValue;
                                     columnIndex++;
+                                    // Başlıkta bu sütun ikiye ayrıldıysa mesaj sütununu boş geç
+                                    if (col.IncludedFields.Contains("PeyText") && col.SplitPeyText) columnIndex++;
                                 }
                             }
                             row++;
@@ -521,8 +524,10 @@ namespace VelnoVo
         {
             try
             {
+                // Arka planda çalıştığı için pencerenin bağlamını değil kendi bağlamını kullanır
+                using var db = new PeyDbContext();
                 // Boş olan Kod alanlarını bul
-                var emptyKodFields = await _dbContext.Peyler
+                var emptyKodFields = await db.Peyler
                     .Where(p => string.IsNullOrEmpty(p.Kod))
                     .ToListAsync();
                 
@@ -534,7 +539,7 @@ namespace VelnoVo
                         pey.Kod = "-"; // Boş alan yerine tire koy
                     }
                     
-                    await _dbContext.SaveChangesAsync();
+                    await db.SaveChangesAsync();
                     System.Diagnostics.Debug.WriteLine($"{emptyKodFields.Count} kayıtta boş kod alanı düzeltildi.");
                 }
             }

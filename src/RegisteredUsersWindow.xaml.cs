@@ -147,9 +147,9 @@ namespace VelnoVo
 
                 if (endDate.HasValue)
                 {
-                    // Bitiş tarihi: SEÇİLEN GÜNÜN SONU (23:59:59)
-                    DateTime endDateTime = endDate.Value.Date.AddDays(1).AddSeconds(-1);
-                    filtered = filtered.Where(u => u.SonGorulusTarihi <= endDateTime);
+                    // Bitiş tarihi: SEÇİLEN GÜNÜN SONU (ertesi gün 00:00:00 öncesi)
+                    DateTime endDateTime = endDate.Value.Date.AddDays(1);
+                    filtered = filtered.Where(u => u.SonGorulusTarihi < endDateTime);
                 }
             }
 

@@ -229,11 +229,10 @@ namespace VelnoVo
 
                     if (dpEndDate.SelectedDate is DateTime endDate)
                     {
-                        // End of the chosen day is its last whole second: an end date of 05.03
-                        // gives 05.03 00:00:00 plus one day minus one second, 05.03 23:59:59, so a
-                        // bid stamped later within that final second falls outside.
-                        var e2 = endDate.Date.AddDays(1).AddSeconds(-1);
-                        filteredList = filteredList.Where(p => p.Tarih <= e2);
+                        // Bids before the start of the next day: an end date of 05.03 keeps
+                        // everything before 06.03 00:00:00, the final second of 05.03 included.
+                        var e2 = endDate.Date.AddDays(1);
+                        filteredList = filteredList.Where(p => p.Tarih < e2);
                     }
                 }
 
@@ -318,14 +317,15 @@ namespace VelnoVo
                     int siraNo = 1;
                     foreach (var pey in displayList)
                     {
-                        // Bid text is wrapped in quotes with inner quotes doubled, as CSV
-                        // requires; the other fields are written bare, so a comma in the code or
-                        // in the grouped price would shift columns.
-                        var peyText = pey.PeyText.Replace("\"", "\"\"");
+                        // Bid text, price and code are wrapped in quotes with inner quotes doubled,
+                        // as CSV requires, so a comma in them stays inside one cell; a missing
+                        // text or code is written empty.
+                        var peyText = (pey.PeyText ?? string.Empty).Replace("\"", "\"\"");
+                        var kod = (pey.Kod ?? string.Empty).Replace("\"", "\"\"");
                         // The price keeps the N0 group separators of the current culture; only the
                         // currency suffix is removed.
                         var fiyatValue = pey.FiyatFormatted.Replace(" TL", "");
-                        csvContent.AppendLine($"{siraNo},{pey.YayinNo},{pey.PeyNo},\"{peyText}\",{fiyatValue},{pey.TarihFormatted},{pey.Kod}");
+                        csvContent.AppendLine($"{siraNo},{pey.YayinNo},{pey.PeyNo},\"{peyText}\",\"{fiyatValue}\",{pey.TarihFormatted},\"{kod}\"");
                         siraNo++;
                     }
 
