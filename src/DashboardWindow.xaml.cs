@@ -61,7 +61,7 @@ namespace VelnoVo
 
                         // Sum on an empty list already gives 0, so Any only skips an empty call; a
                         // user with no matching Peyler rows shows 0,00 TL.
-                        var totalPey2 = userPeys.Any() ? userPeys.Sum() : 0;
+                        var userTotalValue = userPeys.Any() ? userPeys.Sum() : 0;
 
                         // Anonymous objects work here because the DataGrid binds to properties by
                         // name, which must match the column bindings in the XAML.
@@ -70,7 +70,7 @@ namespace VelnoVo
                             Sira = index + 1,
                             KullaniciAdi = user.KullaniciAdi,
                             PeSayisi = user.ToplamPeySayisi,
-                            ToplamPevalue = $"{totalPey2:N2} TL"
+                            ToplamPevalue = $"{userTotalValue:N2} TL"
                         });
                     }
                     dgTopUsers.ItemsSource = topUsersList;
