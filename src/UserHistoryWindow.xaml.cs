@@ -223,16 +223,16 @@ namespace VelnoVo
                 {
                     if (dpStartDate.SelectedDate is DateTime startDate)
                     {
-                        var s = startDate.Date;
-                        filteredList = filteredList.Where(p => p.Tarih >= s);
+                        var startDateTime = startDate.Date;
+                        filteredList = filteredList.Where(p => p.Tarih >= startDateTime);
                     }
 
                     if (dpEndDate.SelectedDate is DateTime endDate)
                     {
                         // Bids before the start of the next day: an end date of 05.03 keeps
                         // everything before 06.03 00:00:00, the final second of 05.03 included.
-                        var e2 = endDate.Date.AddDays(1);
-                        filteredList = filteredList.Where(p => p.Tarih < e2);
+                        var endDateTime = endDate.Date.AddDays(1);
+                        filteredList = filteredList.Where(p => p.Tarih < endDateTime);
                     }
                 }
 
