@@ -139,7 +139,7 @@ namespace VelnoVo
         {
             this.Close();
         }
-        #region UI basıscaklar
+        #region UI Olayları
         // Kapatma Butonu
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
